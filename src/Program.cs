@@ -54,9 +54,7 @@ namespace DrvDataCopier
             }
             string caption = "drvData.ini Replacement Utility";
             MessageBox.Show(successCnt + " file(s) copied successfully. " + errorCnt + " error(s).", caption, MessageBoxButtons.OK);
-            // The exit code is 0 even when errors were counted, so the caller cannot tell failure
-            // from success.
-            Environment.Exit(0);
+            Environment.Exit(errorCnt > 0 ? 1 : 0);
             return;
         }
         /// <summary>

@@ -8,8 +8,7 @@ namespace DrvDataCopier.Tests
     {
         const string Repo = "/sysnative/DriverStore/FileRepository/";
 
-        // Lays out the system folder as Mono sees it, runs the exe as a user does and presses
-        // Enter on each message box until it exits.
+        // Lays out /sysnative, runs the exe and presses Enter on each message box until it exits.
         static int Run(bool withSource)
         {
             if (Directory.Exists("/sysnative")) Directory.Delete("/sysnative", true);
@@ -40,6 +39,13 @@ namespace DrvDataCopier.Tests
             foreach (string target in new[] { "/sysnative/", Repo + "a_bradybbp30/", Repo + "b_bradybbp31/" })
                 Assert.Equal("new", File.ReadAllText(target + "drvData.ini"));
             Assert.Empty(Directory.GetFiles(Repo + "other"));
+        }
+
+        [Fact]
+        public void MissingSourceFailsEveryTargetAndExitsWithOne()
+        {
+            Assert.Equal(1, Run(false));
+            Assert.Empty(Directory.GetFiles("/sysnative", "drvData.ini", SearchOption.AllDirectories));
         }
     }
 }
