@@ -65,12 +65,11 @@ namespace DrvDataCopier
             string caption = "drvData.ini Replacement Utility";
             try
             {
-                // Attributes are reset before deleting because File.Delete throws on a read-only
-                // file.
+                // Attributes are reset because File.Copy cannot overwrite a read-only file; the
+                // file itself stays until the copy replaces it.
                 if (File.Exists(destFile))
                 {
                     File.SetAttributes(destFile, FileAttributes.Normal);
-                    File.Delete(destFile);
                 }
                 File.Copy(srcFile, destFile, true);
 

@@ -42,10 +42,11 @@ namespace DrvDataCopier.Tests
         }
 
         [Fact]
-        public void MissingSourceFailsEveryTargetAndExitsWithOne()
+        public void MissingSourceFailsEveryTargetKeepsExistingFilesAndExitsWithOne()
         {
             Assert.Equal(1, Run(false));
-            Assert.Empty(Directory.GetFiles("/sysnative", "drvData.ini", SearchOption.AllDirectories));
+            Assert.Equal(new[] { Repo + "b_bradybbp31/drvData.ini" }, Directory.GetFiles("/sysnative", "drvData.ini", SearchOption.AllDirectories));
+            Assert.Equal("old", File.ReadAllText(Repo + "b_bradybbp31/drvData.ini"));
         }
     }
 }
